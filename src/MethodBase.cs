@@ -106,6 +106,9 @@ namespace GARMENIA.BasicAuth.Core
             if (Encryption(username, password).Equals(user.Password))
             {
                 await _IEasyCachingProvider.RemoveAsync(key);
+                user.LoginErrorCount = 0;
+                user.LoginLocked = false;
+                await usersRepos.UpdateAsync(user);
                 return basicAuthResult.Success().Result(user);
             }
             else
@@ -121,6 +124,9 @@ namespace GARMENIA.BasicAuth.Core
                     loginLockModel.IsLock = true;
                 }
                 await _IEasyCachingProvider.SetAsync(lockloginkey + "_" + username, loginLockModel, TimeSpan.FromHours(1));
+                user.LoginErrorCount = loginLockModel.LoginErrorCount;
+                user.LoginLocked = loginLockModel.IsLock;
+                await usersRepos.UpdateAsync(user);
 
                 return basicAuthResult.Fail(loginLockModel.IsLock == true ? "用户名或密码错误 账户锁定1小时" : $"用户名或密码错误 剩余登录次数{AuthHandlingExtensions._authConfig.LoginError - loginLockModel.LoginErrorCount}");
             }

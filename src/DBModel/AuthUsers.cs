@@ -35,6 +35,20 @@ namespace GARMENIA.BasicAuth.Core.DBModel
         [JsonProperty]
         [Column(Name ="users_name", StringLength = 50)]
         public string UsersName { get; set; }
+
+        /// <summary>
+        /// Wrong passwords since the last good login, as cached in the LoginLockModel.
+        /// </summary>
+        [JsonProperty]
+        [Column(Name ="login_error_count",  DbType = "int")]
+        public int LoginErrorCount { get; set; }
+
+        /// <summary>
+        /// Locked after AuthConfig.LoginError wrong passwords, as cached in the LoginLockModel.
+        /// </summary>
+        [JsonProperty]
+        [Column(Name ="login_locked")]
+        public bool LoginLocked { get; set; }
         /// <summary>
         /// A user's operation log entries, joined on AuthOperation.UsersId.
         /// </summary>

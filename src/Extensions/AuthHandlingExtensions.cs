@@ -31,7 +31,7 @@ namespace GARMENIA.BasicAuth.Core.Extensions
         public async Task Invoke(HttpContext context)
         {
             string requestUrl = context.Request.Path.Value;
-            if (requestUrl.StartsWith("/auth", System.StringComparison.InvariantCultureIgnoreCase))
+            if (requestUrl.Equals("/auth", System.StringComparison.InvariantCultureIgnoreCase) || requestUrl.StartsWith("/auth/", System.StringComparison.InvariantCultureIgnoreCase))
             {
                 if (requestUrl.Contains("."))
                 {

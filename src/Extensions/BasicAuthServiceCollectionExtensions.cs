@@ -37,6 +37,8 @@ namespace GARMENIA.BasicAuth.Core.Extensions
 
             builder.RegisterType<BasicAuthResult>().InstancePerLifetimeScope();
 
+            builder.RegisterType<BaseResponse>().InstancePerLifetimeScope();
+
             // Class interceptors only wrap virtual members, and properties are filled after
             // construction, so they are unavailable inside the constructor.
             builder.RegisterType<MethodBase>().EnableClassInterceptors().InstancePerLifetimeScope().PropertiesAutowired();
