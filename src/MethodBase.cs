@@ -106,9 +106,7 @@ namespace GARMENIA.BasicAuth.Core
             if (Encryption(username, password).Equals(user.Password))
             {
                 await _IEasyCachingProvider.RemoveAsync(key);
-                user.LoginErrorCount = 0;
-                user.LoginLocked = false;
-                await usersRepos.UpdateAsync(user);
+                await SaveLoginLock(user, new LoginLockModel());
                 return basicAuthResult.Success().Result(user);
             }
             else
@@ -124,14 +122,22 @@ namespace GARMENIA.BasicAuth.Core
                     loginLockModel.IsLock = true;
                 }
                 await _IEasyCachingProvider.SetAsync(lockloginkey + "_" + username, loginLockModel, TimeSpan.FromHours(1));
-                user.LoginErrorCount = loginLockModel.LoginErrorCount;
-                user.LoginLocked = loginLockModel.IsLock;
-                await usersRepos.UpdateAsync(user);
+                await SaveLoginLock(user, loginLockModel);
 
                 return basicAuthResult.Fail(loginLockModel.IsLock == true ? "用户名或密码错误 账户锁定1小时" : $"用户名或密码错误 剩余登录次数{AuthHandlingExtensions._authConfig.LoginError - loginLockModel.LoginErrorCount}");
             }
 
         }
+        /// <summary>
+        /// 用户表的登录错误次数与锁定状态与缓存的LoginLockModel保持一致
+        /// </summary>
+        private async Task SaveLoginLock(AuthUsers user, LoginLockModel loginLockModel)
+        {
+            user.LoginErrorCount = loginLockModel.LoginErrorCount;
+            user.LoginLocked = loginLockModel.IsLock;
+            await usersRepos.UpdateAsync(user);
+        }
+
         /// <summary>
         /// 加密
         /// </summary>
