@@ -14,7 +14,14 @@ using GARMENIA.BasicAuth.Core;
 using GARMENIA.BasicAuth.Core.AttributeExt;
 using GARMENIA.BasicAuth.Core.DBModel;
 using GARMENIA.BasicAuth.Core.Interceptor;
+using GARMENIA.BasicAuth.Core.Filters;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.Abstractions;
+using Microsoft.AspNetCore.Mvc.Filters;
+using Microsoft.AspNetCore.Mvc.ModelBinding;
 using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.AspNetCore.Routing;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
@@ -283,6 +290,17 @@ namespace GARMENIA.BasicAuth.Tests
             var token = await Admin();
             await Call(HttpMethod.Post, "api/Auth/AddRole", new { RoleName = "safe<script>alert(1)</script>" }, token);
             Assert.Equal("safe", (await Find("GetRoles", "safe", token)).GetProperty("rolename").GetString());
+
+            var model = new Named { Name = "a<script>x</script>" };
+            var descriptor = new ActionDescriptor { Parameters = new List<ParameterDescriptor> { new ParameterDescriptor { Name = "m", ParameterType = typeof(Named), BindingInfo = new BindingInfo { BindingSource = BindingSource.Body } } } };
+            new XSSFieldFilterAttribute().OnActionExecuting(new ActionExecutingContext(new ActionContext(new DefaultHttpContext(), new RouteData(), descriptor), new List<IFilterMetadata>(), new Dictionary<string, object> { ["m"] = model }, null));
+            Assert.Equal("a", model.Name);
+        }
+
+        public class Named
+        {
+            public string Name { get; set; }
+            public string Upper => Name.ToUpper();
         }
 
         #endregion
@@ -299,6 +317,9 @@ namespace GARMENIA.BasicAuth.Tests
                 await roleRepos.InsertAsync(new AuthRole { RoleName = name, RoleStatus = 1 });
                 if (fail) throw new InvalidOperationException(name);
             }
+
+            [Transaction]
+            public virtual void Check(string name) => throw new InvalidOperationException(name);
         }
 
         [Fact]
@@ -310,6 +331,7 @@ namespace GARMENIA.BasicAuth.Tests
                 var writer = scope.Resolve<RoleWriter>();
                 await Assert.ThrowsAsync<InvalidOperationException>(() => writer.Add("undone", true));
                 await writer.Add("kept", false);
+                Assert.Throws<InvalidOperationException>(() => writer.Check("sync"));
             }
             var names = Rows<AuthRole>(factory.Services).Select(a => a.RoleName).ToList();
             Assert.DoesNotContain("undone", names);
@@ -353,6 +375,9 @@ namespace GARMENIA.BasicAuth.Tests
             var user = users.GetProperty("data")[0];
             Assert.Equal(1, user.GetProperty("loginErrorCount").GetInt32());
             Assert.False(user.GetProperty("loginLocked").GetBoolean());
+
+            Assert.Equal(100, (await Call(HttpMethod.Put, "authapi/Auth/UpdateRole", new { RoleId = 9999, RoleName = "ghost" })).GetProperty("status").GetInt32());
+            Assert.Equal(100, (await Call(HttpMethod.Put, "authapi/Auth/UpdateAuthority", new { AuthorityId = 9999, AuthorityValue = "ghost" })).GetProperty("status").GetInt32());
         }
 
         #endregion

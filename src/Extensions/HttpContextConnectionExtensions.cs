@@ -11,7 +11,7 @@ namespace GARMENIA.BasicAuth.Core.Extensions
         /// </summary>
         public static string GetClientUserIp(this HttpContext context)
         {
-            var ip = context.Request.Headers["X-Forwarded-For"].FirstOrDefault();
+            var ip = context.Request.Headers["X-Forwarded-For"].FirstOrDefault()?.Split(',')[0].Trim();
 
             // Falls back to the socket address when the header is missing or empty; a null
             // RemoteIpAddress throws here.

@@ -54,7 +54,14 @@ namespace GARMENIA.BasicAuth.Core.Filters
             {
                 if (t.Name.StartsWith("List"))
                 {
-                    if (obj is IEnumerable<object>)
+                    if (obj is List<string> strs)
+                    {
+                        for (int i = 0; i < strs.Count; i++)
+                        {
+                            if (strs[i] != null) strs[i] = xss.Filter(strs[i]);
+                        }
+                    }
+                    else if (obj is IEnumerable<object>)
                     {
                         var objl = (IEnumerable<object>)obj;
 
@@ -70,7 +77,7 @@ namespace GARMENIA.BasicAuth.Core.Filters
                     var ps = t.GetProperties();
                     foreach (var p in ps)
                     {
-                        if (p.CanRead)
+                        if (p.CanRead && p.CanWrite)
                         {
                             if (p.PropertyType.Equals(typeof(string)) && p.GetValue(obj) != null)
                             {

@@ -40,6 +40,7 @@ namespace GARMENIA.BasicAuth.Core.Interceptor
                     catch (Exception)
                     {
                         RollbackTransaction(unitOfWork);
+                        throw;
                     }
                 }
             }

@@ -200,6 +200,10 @@ namespace GARMENIA.BasicAuth.Coreh.Controllers
                 return baseResponse.Fail("角色已存在");
             }
             var role = await roleRepos.Select.Where(a => a.RoleId == roleRequest.RoleId).FirstAsync();
+            if (role == null)
+            {
+                return baseResponse.ParameterAbnormal;
+            }
             role.RoleName = roleRequest.RoleName;
             role.RoleStatus = roleRequest.RoleStatus;
             role.Remark = roleRequest.Remark;
@@ -281,6 +285,10 @@ namespace GARMENIA.BasicAuth.Coreh.Controllers
                 return baseResponse.Fail("权限已存在");
             }
             var authority = await authorityRepos.Select.Where(a => a.AuthorityId == authorityRequest.AuthorityId).FirstAsync();
+            if (authority == null)
+            {
+                return baseResponse.ParameterAbnormal;
+            }
             authority.AuthorityValue = authorityRequest.AuthorityValue;
             authority.AuthorityStatus = authorityRequest.AuthorityStatus;
             await authorityRepos.UpdateAsync(authority);
