@@ -42,7 +42,7 @@ namespace GARMENIA.BasicAuth.Core.Fileter
                     context.HttpContext.Response.Headers.Add("yfjkauth", "not exists token");
                     return;
                 }
-                string key = "Login_" + token;
+                string key = StaticConfig.authKey + token;
                 if (await _IEasyCachingProvider.ExistsAsync(key))
                 {
                     var data = await _IEasyCachingProvider.GetAsync<AuthLoginUser>(key);
