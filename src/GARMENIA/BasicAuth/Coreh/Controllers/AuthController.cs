@@ -1,4 +1,5 @@
 using FreeSql;
+using Microsoft.AspNetCore.Mvc;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
@@ -16,9 +17,9 @@ namespace GARMENIA.BasicAuth.Coreh.Controllers
     /// <summary>
     ///<para>证内容</para>
     /// </summary>
-    [Microsoft.AspNetCore.Mvc.ApiController]
-    [Microsoft.AspNetCore.Mvc.Route("authapi/[controller]/[action]")]
-    public class AuthController : Microsoft.AspNetCore.Mvc.ControllerBase
+    [ApiController]
+    [Route("authapi/[controller]/[action]")]
+    public class AuthController : ControllerBase
     {
         public MethodBase methodBase { get; set; }
         public BaseResponse baseResponse { get; set; }
@@ -33,14 +34,14 @@ namespace GARMENIA.BasicAuth.Coreh.Controllers
 
         public BaseRepository<AuthRoleAuthority> roleauthorityRepos { get; set; }
 
-        [Microsoft.AspNetCore.Mvc.TypeFilter(typeof(AuthActionAttribute), Arguments = new object[] { "123" })]
-        [Microsoft.AspNetCore.Mvc.HttpGet]
-        public object Get([Microsoft.AspNetCore.Mvc.FromServices] IFreeSql freeSql)
+        [TypeFilter(typeof(AuthActionAttribute), Arguments = new object[] { "123" })]
+        [HttpGet]
+        public object Get([FromServices] IFreeSql freeSql)
         {
             return "123";
         }
-        [Microsoft.AspNetCore.Mvc.HttpPost]
-        public async Task<BaseResponse> Login([Microsoft.AspNetCore.Mvc.FromBody] LoginRequest loginRequest, [Microsoft.AspNetCore.Mvc.FromServices] MethodBase methodBase)
+        [HttpPost]
+        public async Task<BaseResponse> Login([FromBody] LoginRequest loginRequest, [FromServices] MethodBase methodBase)
         {
             if (loginRequest == null || string.IsNullOrEmpty(loginRequest.u) || string.IsNullOrEmpty(loginRequest.p))
             {
@@ -58,8 +59,8 @@ namespace GARMENIA.BasicAuth.Coreh.Controllers
             return baseResponse.Fail(result.message);
         }
 
-        [Microsoft.AspNetCore.Mvc.HttpPost]
-        public async Task<BaseResponse> Register([Microsoft.AspNetCore.Mvc.FromBody] LoginRequest loginRequest, [Microsoft.AspNetCore.Mvc.FromServices] MethodBase methodBase)
+        [HttpPost]
+        public async Task<BaseResponse> Register([FromBody] LoginRequest loginRequest, [FromServices] MethodBase methodBase)
         {
             if (loginRequest == null || string.IsNullOrEmpty(loginRequest.u) || string.IsNullOrEmpty(loginRequest.p))
             {
@@ -73,7 +74,7 @@ namespace GARMENIA.BasicAuth.Coreh.Controllers
             }
             return baseResponse.Fail(result.message);
         }
-        [Microsoft.AspNetCore.Mvc.HttpGet]
+        [HttpGet]
         public async Task<BaseResponse> GetUsers(int index, int size, string filter)
         {
             if (index <= 0 || size <= 0)
@@ -105,8 +106,8 @@ namespace GARMENIA.BasicAuth.Coreh.Controllers
         }
 
         [Transaction]
-        [Microsoft.AspNetCore.Mvc.HttpPut]
-        public async virtual Task<BaseResponse> PutUsersRole( [Microsoft.AspNetCore.Mvc.FromServices] IFreeSql fsql, UsersRoleRequest usersRoleRequests)
+        [HttpPut]
+        public async virtual Task<BaseResponse> PutUsersRole( [FromServices] IFreeSql fsql, UsersRoleRequest usersRoleRequests)
         {
             if (usersRoleRequests == null || usersRoleRequests.UsersId.IsNullOrWhiteSpace() || usersRoleRequests.RoleIds == null)
             {
@@ -123,7 +124,7 @@ namespace GARMENIA.BasicAuth.Coreh.Controllers
             return baseResponse.Success;
         }
 
-        [Microsoft.AspNetCore.Mvc.HttpGet]
+        [HttpGet]
         public async Task<BaseResponse> GetRoles(int index, int size, string filter)
         {
             if (index <= 0 || size <= 0)
@@ -154,7 +155,7 @@ namespace GARMENIA.BasicAuth.Coreh.Controllers
             });
         }
 
-        [Microsoft.AspNetCore.Mvc.HttpGet]
+        [HttpGet]
         public async Task<BaseResponse> GetAllRoles()
         {
             var data = await roleRepos.Select.Where(a => a.RoleStatus == 1).ToListAsync(a => new AuthRole
@@ -165,15 +166,14 @@ namespace GARMENIA.BasicAuth.Coreh.Controllers
             return baseResponse.Success.Result(data);
         }
 
-        [Microsoft.AspNetCore.Mvc.HttpPost]
+        [HttpPost]
         public async Task<BaseResponse> AddRole(RoleRequest roleRequest)
         {
             if (roleRequest == null || roleRequest.RoleName.IsNullOrWhiteSpace())
             {
                 return baseResponse.ParameterAbnormal;
             }
-            bool any = await roleRepos.Select.AnyAsync(a => a.RoleName == roleRequest.RoleName);
-            if (any)
+            if (await roleRepos.Select.AnyAsync(a => a.RoleName == roleRequest.RoleName))
             {
                 return baseResponse.Fail("角色已存在");
             }
@@ -187,15 +187,14 @@ namespace GARMENIA.BasicAuth.Coreh.Controllers
             return baseResponse.Success;
         }
 
-        [Microsoft.AspNetCore.Mvc.HttpPut]
+        [HttpPut]
         public async Task<BaseResponse> UpdateRole(RoleRequest roleRequest)
         {
             if (roleRequest == null || roleRequest.RoleName.IsNullOrWhiteSpace() || roleRequest.RoleId <= 0)
             {
                 return baseResponse.ParameterAbnormal;
             }
-            bool any = await roleRepos.Select.AnyAsync(a => a.RoleName == roleRequest.RoleName && a.RoleId != roleRequest.RoleId);
-            if (any)
+            if (await roleRepos.Select.AnyAsync(a => a.RoleName == roleRequest.RoleName && a.RoleId != roleRequest.RoleId))
             {
                 return baseResponse.Fail("角色已存在");
             }
@@ -211,7 +210,7 @@ namespace GARMENIA.BasicAuth.Coreh.Controllers
             return baseResponse.Success;
         }
 
-        [Microsoft.AspNetCore.Mvc.HttpGet]
+        [HttpGet]
         public async Task<BaseResponse> GetAuthoritys(int index, int size, string filter)
         {
             if (index <= 0 || size <= 0)
@@ -240,7 +239,7 @@ namespace GARMENIA.BasicAuth.Coreh.Controllers
             });
         }
 
-        [Microsoft.AspNetCore.Mvc.HttpGet]
+        [HttpGet]
         public async Task<BaseResponse> GetAllAuthoritys()
         {
             var data = await authorityRepos.Select.Where(a => a.AuthorityStatus == 1).ToListAsync(a => new AuthAuthority()
@@ -251,15 +250,14 @@ namespace GARMENIA.BasicAuth.Coreh.Controllers
             return baseResponse.Success.Result(data);
         }
 
-        [Microsoft.AspNetCore.Mvc.HttpPost]
+        [HttpPost]
         public async Task<BaseResponse> AddAuthority(AuthorityRequest authorityRequest)
         {
             if (authorityRequest == null || authorityRequest.AuthorityValue.IsNullOrWhiteSpace())
             {
                 return baseResponse.ParameterAbnormal;
             }
-            var any = await authorityRepos.Select.AnyAsync(a => a.AuthorityValue == authorityRequest.AuthorityValue);
-            if (any)
+            if (await authorityRepos.Select.AnyAsync(a => a.AuthorityValue == authorityRequest.AuthorityValue))
             {
                 return baseResponse.Fail("权限已存在");
             }
@@ -272,15 +270,14 @@ namespace GARMENIA.BasicAuth.Coreh.Controllers
             return baseResponse.Success;
         }
 
-        [Microsoft.AspNetCore.Mvc.HttpPut]
+        [HttpPut]
         public async Task<BaseResponse> UpdateAuthority(AuthorityRequest authorityRequest)
         {
             if (authorityRequest == null || authorityRequest.AuthorityValue.IsNullOrWhiteSpace() || authorityRequest.AuthorityId <= 0)
             {
                 return baseResponse.ParameterAbnormal;
             }
-            var any = await authorityRepos.Select.AnyAsync(a => a.AuthorityValue == authorityRequest.AuthorityValue && a.AuthorityId != authorityRequest.AuthorityId);
-            if (any)
+            if (await authorityRepos.Select.AnyAsync(a => a.AuthorityValue == authorityRequest.AuthorityValue && a.AuthorityId != authorityRequest.AuthorityId))
             {
                 return baseResponse.Fail("权限已存在");
             }
@@ -296,8 +293,8 @@ namespace GARMENIA.BasicAuth.Coreh.Controllers
         }
 
         [Transaction]
-        [Microsoft.AspNetCore.Mvc.HttpPut]
-        public async virtual Task<BaseResponse> PutRoleAuthority([Microsoft.AspNetCore.Mvc.FromServices] IFreeSql fsql, RoleAuthorityRequest roleAuthorityRequest)
+        [HttpPut]
+        public async virtual Task<BaseResponse> PutRoleAuthority([FromServices] IFreeSql fsql, RoleAuthorityRequest roleAuthorityRequest)
         {
             if (roleAuthorityRequest == null || roleAuthorityRequest.RoleId <= 0 || roleAuthorityRequest.AuthorityIds == null)
             {
