@@ -121,10 +121,10 @@ namespace GARMENIA.BasicAuth.Core
                     await CreateOperation("登录锁定", user.UsersId, "", operationip);
                     loginLockModel.IsLock = true;
                 }
-                await _IEasyCachingProvider.SetAsync(lockloginkey + "_" + username, loginLockModel, TimeSpan.FromHours(1));
+                await _IEasyCachingProvider.SetAsync(key, loginLockModel, TimeSpan.FromHours(1));
                 await SaveLoginLock(user, loginLockModel);
 
-                return basicAuthResult.Fail(loginLockModel.IsLock == true ? "用户名或密码错误 账户锁定1小时" : $"用户名或密码错误 剩余登录次数{AuthHandlingExtensions._authConfig.LoginError - loginLockModel.LoginErrorCount}");
+                return basicAuthResult.Fail(loginLockModel.IsLock ? "用户名或密码错误 账户锁定1小时" : $"用户名或密码错误 剩余登录次数{AuthHandlingExtensions._authConfig.LoginError - loginLockModel.LoginErrorCount}");
             }
 
         }
@@ -149,7 +149,7 @@ namespace GARMENIA.BasicAuth.Core
             return CodeCommon.GetMD5WithString(uname + "<password-salt>" + pwd);
         }
 
-        public async System.Threading.Tasks.Task LoginFinish(string token, AuthUsers authUsers, Dictionary<string, object> dic = null)
+        public async Task LoginFinish(string token, AuthUsers authUsers, Dictionary<string, object> dic = null)
         {
             var data = freeSql.Select<AuthUsersRole, AuthRoleAuthority, AuthAuthority>()
                                 .InnerJoin((a, b, c) => a.RoleId == b.RoleId)
@@ -160,7 +160,7 @@ namespace GARMENIA.BasicAuth.Core
             await _IEasyCachingProvider.SetAsync(StaticConfig.authKey + token, new AuthLoginUser() { authoritys = data, UsersId = authUsers.UsersId, OtherData = dic }, AuthHandlingExtensions._authConfig.LoginEffectiveTimeSpan);
         }
 
-        public async System.Threading.Tasks.Task CreateOperation(string operationName, string usersId, string operationDesc, string ip = null)
+        public async Task CreateOperation(string operationName, string usersId, string operationDesc, string ip = null)
         {
             await operationRepos.InsertAsync(new AuthOperation()
             {

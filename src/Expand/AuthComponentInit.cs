@@ -123,8 +123,7 @@ namespace GARMENIA.BasicAuth.Core.Expand
                             types.Add(type);
                 }
             }
-            var allTypes = types.ToArray();
-            return allTypes;
+            return types.ToArray();
         }
     }
 }

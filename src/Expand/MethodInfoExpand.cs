@@ -15,7 +15,7 @@ namespace GARMENIA.BasicAuth.Core.Expand
         {
             // True only if the attribute is declared directly on the method; multiple instances of
             // an attribute that allows them make GetCustomAttribute throw.
-            return (methodInfo.GetCustomAttribute(typeof(T)) is T attr) ? true : false;
+            return methodInfo.GetCustomAttribute(typeof(T)) is T;
         }
     }
 }

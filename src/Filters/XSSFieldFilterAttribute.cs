@@ -61,10 +61,8 @@ namespace GARMENIA.BasicAuth.Core.Filters
                             if (strs[i] != null) strs[i] = xss.Filter(strs[i]);
                         }
                     }
-                    else if (obj is IEnumerable<object>)
+                    else if (obj is IEnumerable<object> objl)
                     {
-                        var objl = (IEnumerable<object>)obj;
-
                         foreach (var item in objl)
                         {
                             ModelFieldFilter("", item.GetType(), item);

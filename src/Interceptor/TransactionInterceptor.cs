@@ -31,9 +31,9 @@ namespace GARMENIA.BasicAuth.Core.Interceptor
                     {
                         invocation.Proceed();
                         // 异步调用
-                        if (invocation.ReturnValue is Task)
+                        if (invocation.ReturnValue is Task task)
                         {
-                            (invocation.ReturnValue as Task).ConfigureAwait(false).GetAwaiter().GetResult();
+                            task.ConfigureAwait(false).GetAwaiter().GetResult();
                         }
                         CommitTransaction(unitOfWork);
                     }
